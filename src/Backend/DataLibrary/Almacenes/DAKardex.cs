@@ -437,7 +437,7 @@ namespace Evlatia.DataLibrary.Data
         /// <param name="registros">Registros por página</param>
         /// <param name="conexion">Conexión a la base de datos</param>
         /// <returns></returns>
-        public static MotivosCambioEntrada ObtenerPorTipoStatus(TipoMovimiento movimiento, Status status = Status.ACTIVO, int pagina = 0, int registros = 0, DbConnection conexion = null)
+        public static MotivosCambioEntrada ObtenerPorTipoStatus(TipoMovimiento movimiento, Status status = Status.Activo, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
             Command command = CommandsHelper.GetCommand("MotivosCambioEntrada.ObtenerPorTipoStatus");
             command["P_CveTipo"] = TipoMovimientoHelper.ToString(movimiento);

@@ -9,7 +9,6 @@ using Evlatia.DataLibrary.Properties;
 using Evlatia.Entities;
 using Telnotra.Data.Wrappers;
 using Telnotra.Exceptions;
-using Telnotra.Tools;
 
 namespace Evlatia.DataLibrary
 {

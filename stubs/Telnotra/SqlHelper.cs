@@ -1,0 +1,35 @@
+// Stand-in for the Telnotra framework (not the maker's code): runs a command on a wrapper's connection through MySqlConnector.
+using System;
+using System.Data;
+using System.Data.Common;
+using MySqlConnector;
+using Telnotra.Data.Commands;
+using Telnotra.Data.Wrappers;
+
+namespace Telnotra.Data
+{
+    public static class SqlHelper
+    {
+        public static DbDataReader ExecuteReader(ConnectionWrapper wrapper, Command command)
+        {
+            return command.Preparar(wrapper).ExecuteReader();
+        }
+
+        // Runs the command; an OUT parameter that comes back NULL reads as null.
+        public static int ExecuteNonQuery(ConnectionWrapper wrapper, Command command)
+        {
+            int filas = command.Preparar(wrapper).ExecuteNonQuery();
+            foreach (MySqlParameter parametro in command.Parameters)
+                if (parametro.Value is DBNull)
+                    parametro.Value = null;
+            return filas;
+        }
+
+        public static DataSet ExecuteDataset(ConnectionWrapper wrapper, Command command)
+        {
+            DataSet dataset = new DataSet();
+            new MySqlDataAdapter(command.Preparar(wrapper)).Fill(dataset);
+            return dataset;
+        }
+    }
+}
