@@ -30,4 +30,136 @@ BEGIN
     SELECT Cantidad INTO O_Cantidad FROM ExistenciasFiscales WHERE IdArticulo = P_IdArticulo;
 END //
 
+-- Kardex físico y series de artículos (trabajos 6 y 9)
+
+-- Suma a la existencia física de una sucursal la cantidad dada (negativa en una salida).
+CREATE PROCEDURE `ExistenciasFisicas.Mover`(P_IdSucursal INT UNSIGNED, P_IdArticulo INT UNSIGNED, P_Cantidad INT)
+BEGIN
+    INSERT IGNORE INTO ExistenciasFisicas (IdSucursal, IdArticulo, Cantidad) VALUES (P_IdSucursal, P_IdArticulo, 0);
+    UPDATE ExistenciasFisicas SET Cantidad = Cantidad + P_Cantidad WHERE IdSucursal = P_IdSucursal AND IdArticulo = P_IdArticulo;
+END //
+
+CREATE PROCEDURE `ExistenciasFisicasKardex.Guardar`(INOUT P_Id INT UNSIGNED, P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED,
+    P_CveTipo CHAR(1), P_CveMotivo CHAR(1), P_IdArticulo INT UNSIGNED, P_Cantidad INT UNSIGNED, P_IdSucursal INT UNSIGNED,
+    P_IdSucursalRef INT UNSIGNED, P_CveStatus CHAR(1), P_Usuario INT UNSIGNED)
+BEGIN
+    IF P_Id = 0 THEN
+        INSERT INTO ExistenciasFisicasKardex (CveOrigen, IdOrigen, CveTipo, CveMotivo, IdArticulo, Cantidad, IdSucursal, IdSucursalRef, CveStatus, Usuario)
+            VALUES (P_CveOrigen, P_IdOrigen, P_CveTipo, P_CveMotivo, P_IdArticulo, P_Cantidad, P_IdSucursal, P_IdSucursalRef, P_CveStatus, P_Usuario);
+        SET P_Id = LAST_INSERT_ID();
+    ELSE
+        UPDATE ExistenciasFisicasKardex SET CveOrigen = P_CveOrigen, IdOrigen = P_IdOrigen, CveTipo = P_CveTipo, CveMotivo = P_CveMotivo,
+            IdArticulo = P_IdArticulo, Cantidad = P_Cantidad, IdSucursal = P_IdSucursal, IdSucursalRef = P_IdSucursalRef,
+            CveStatus = P_CveStatus, Usuario = P_Usuario
+        WHERE Id = P_Id;
+    END IF;
+END //
+
+CREATE PROCEDURE `ExistenciasFisicasKardex.GuardarObservaciones`(P_Id INT UNSIGNED, P_Observaciones VARCHAR(500), P_Usuario INT UNSIGNED)
+BEGIN
+    UPDATE ExistenciasFisicasKardex SET Observaciones = P_Observaciones, Usuario = P_Usuario WHERE Id = P_Id;
+END //
+
+CREATE PROCEDURE `ExistenciasFisicasKardex.ObtenerPorId`(P_Id INT UNSIGNED)
+BEGIN
+    SELECT * FROM KardexFisico WHERE Id = P_Id;
+END //
+
+CREATE PROCEDURE `ExistenciasFisicasKardex.Obtener`(P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED, P_CveTipo CHAR(1), P_CveMotivo CHAR(1),
+    P_IdArticulo INT UNSIGNED, P_IdSucursal INT UNSIGNED, P_IdSucursalRef INT UNSIGNED, P_FechaInicial DATETIME, P_FechaFinal DATETIME,
+    P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT * FROM KardexFisico
+    WHERE (P_CveOrigen IS NULL OR Origen = P_CveOrigen) AND (P_IdOrigen = 0 OR IdOrigen = P_IdOrigen)
+        AND (P_CveTipo IS NULL OR Movimiento = P_CveTipo) AND (P_CveMotivo IS NULL OR Motivo = P_CveMotivo)
+        AND (P_IdArticulo = 0 OR IdArticulo = P_IdArticulo) AND (P_IdSucursal = 0 OR IdSucursal = P_IdSucursal)
+        AND (P_IdSucursalRef = 0 OR IdReferencia = P_IdSucursalRef) AND (P_CveStatus IS NULL OR Status = P_CveStatus)
+        AND DATE(Fecha) BETWEEN DATE(P_FechaInicial) AND DATE(P_FechaFinal)
+    ORDER BY Id LIMIT desde, filas;
+END //
+
+CREATE PROCEDURE `ExistenciasFisicasKardex.Autorizar`(P_Id INT UNSIGNED, P_Usuario INT UNSIGNED)
+BEGIN
+    UPDATE ExistenciasFisicasKardex SET CveStatus = 'P', Usuario = P_Usuario WHERE Id = P_Id AND CveStatus = 'S';
+END //
+
+CREATE PROCEDURE `ExistenciasFisicasKardex.Aplicar`(P_Id INT UNSIGNED, P_Usuario INT UNSIGNED, OUT P_RowCount INT UNSIGNED)
+BEGIN
+    DECLARE v_sucursal, v_articulo INT UNSIGNED;
+    DECLARE v_cantidad INT;
+    UPDATE ExistenciasFisicasKardex SET CveStatus = 'A', Usuario = P_Usuario WHERE Id = P_Id AND CveStatus = 'P';
+    SET P_RowCount = ROW_COUNT();
+    IF P_RowCount > 0 THEN
+        SELECT IdSucursal, IdArticulo, IF(CveTipo = 'E', 1, -1) * CAST(Cantidad AS SIGNED) INTO v_sucursal, v_articulo, v_cantidad
+        FROM ExistenciasFisicasKardex WHERE Id = P_Id;
+        CALL `ExistenciasFisicas.Mover`(v_sucursal, v_articulo, v_cantidad);
+    END IF;
+END //
+
+-- Deshace el efecto de un movimiento aplicado y lo deja pendiente; P_Id queda en 0 si no estaba aplicado.
+CREATE PROCEDURE `ExistenciasFisicasKardex.Revertir`(INOUT P_Id INT UNSIGNED, P_Usuario INT UNSIGNED)
+BEGIN
+    DECLARE v_sucursal, v_articulo INT UNSIGNED;
+    DECLARE v_cantidad INT;
+    UPDATE ExistenciasFisicasKardex SET CveStatus = 'P', Usuario = P_Usuario WHERE Id = P_Id AND CveStatus = 'A';
+    IF ROW_COUNT() = 0 THEN
+        SET P_Id = 0;
+    ELSE
+        SELECT IdSucursal, IdArticulo, IF(CveTipo = 'E', -1, 1) * CAST(Cantidad AS SIGNED) INTO v_sucursal, v_articulo, v_cantidad
+        FROM ExistenciasFisicasKardex WHERE Id = P_Id;
+        CALL `ExistenciasFisicas.Mover`(v_sucursal, v_articulo, v_cantidad);
+    END IF;
+END //
+
+-- Inserta un movimiento con la cantidad pedida y deja el resto en el original; P_Id regresa el nuevo, o 0.
+CREATE PROCEDURE `ExistenciasFisicasKardex.Dividir`(INOUT P_Id INT UNSIGNED, P_Cantidad INT UNSIGNED, P_IdMotivoCambioEntrada INT UNSIGNED, P_Usuario INT UNSIGNED)
+BEGIN
+    DECLARE original INT UNSIGNED DEFAULT P_Id;
+    INSERT INTO ExistenciasFisicasKardex (CveOrigen, IdOrigen, CveTipo, CveMotivo, IdArticulo, Cantidad, IdSucursal, IdSucursalRef, CveStatus, Observaciones, IdMotivoCambioEntrada, Usuario)
+        SELECT CveOrigen, IdOrigen, CveTipo, CveMotivo, IdArticulo, P_Cantidad, IdSucursal, IdSucursalRef, CveStatus, Observaciones, P_IdMotivoCambioEntrada, P_Usuario
+        FROM ExistenciasFisicasKardex WHERE Id = original AND CveStatus <> 'A' AND Cantidad > P_Cantidad;
+    IF ROW_COUNT() = 0 THEN
+        SET P_Id = 0;
+    ELSE
+        SET P_Id = LAST_INSERT_ID();
+        UPDATE ExistenciasFisicasKardex SET Cantidad = Cantidad - P_Cantidad, Usuario = P_Usuario WHERE Id = original;
+    END IF;
+END //
+
+CREATE PROCEDURE `ExistenciasFisicasKardex.Cancelar`(P_Id INT UNSIGNED, P_Observaciones VARCHAR(500), P_AplicarProveedor CHAR(1), P_Usuario INT UNSIGNED)
+BEGIN
+    UPDATE ExistenciasFisicasKardex SET CveStatus = 'C', Observaciones = P_Observaciones, AplicarProveedor = P_AplicarProveedor, Usuario = P_Usuario
+    WHERE Id = P_Id AND CveStatus <> 'C';
+END //
+
+CREATE PROCEDURE `SeriesArticulos.Guardar`(INOUT P_Id INT UNSIGNED, P_IdKardex INT UNSIGNED, P_Serie VARCHAR(100), P_Usuario INT UNSIGNED)
+BEGIN
+    IF P_Id = 0 THEN
+        INSERT INTO SeriesArticulos (IdKardex, Serie, CveStatus, Usuario) VALUES (P_IdKardex, P_Serie, 'A', P_Usuario);
+        SET P_Id = LAST_INSERT_ID();
+    ELSE
+        UPDATE SeriesArticulos SET IdKardex = P_IdKardex, Serie = P_Serie, CveStatus = 'A', Usuario = P_Usuario WHERE Id = P_Id;
+    END IF;
+END //
+
+CREATE PROCEDURE `SeriesArticulos.ObtenerPorId`(P_Id INT UNSIGNED)
+BEGIN
+    SELECT Id, IdKardex, Serie, CveStatus AS Status, Usuario AS ModificadoPor FROM SeriesArticulos WHERE Id = P_Id;
+END //
+
+CREATE PROCEDURE `SeriesArticulos.ObtenerPorKardex`(P_IdKardex INT UNSIGNED, P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT Id, IdKardex, Serie, CveStatus AS Status, Usuario AS ModificadoPor FROM SeriesArticulos
+    WHERE IdKardex = P_IdKardex ORDER BY Id LIMIT desde, filas;
+END //
+
+CREATE PROCEDURE `SeriesArticulos.Cancelar`(P_Id INT UNSIGNED, P_Usuario INT UNSIGNED)
+BEGIN
+    UPDATE SeriesArticulos SET CveStatus = 'C', Usuario = P_Usuario WHERE Id = P_Id AND CveStatus <> 'C';
+END //
+
 DELIMITER ;

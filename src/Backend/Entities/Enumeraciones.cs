@@ -13,13 +13,13 @@ namespace Evlatia.Entities
 
     public enum MotivoFiscal { Compra = 'C', Venta = 'V', Ajuste = 'A' }
 
-    public enum StatusMovimientoFisico { Solicitado = 'S', Pendiente = 'P', Aplicado = 'A', Revertido = 'R', Cancelado = 'C' }
+    public enum StatusMovimientoFisico { Solicitado = 'S', Pendiente = 'P', Aplicado = 'A', Cancelado = 'C' }
 
     public enum StatusMovimientoDisponible { Pendiente = 'P', Aplicado = 'A', Cancelado = 'C' }
 
     public enum StatusMovimiento { Pendiente = 'P', Aplicado = 'A', Cancelado = 'C' }
 
-    public enum Status { Activo = 'A', Inactivo = 'I' }
+    public enum Status { Activo = 'A', Inactivo = 'I', Cancelado = 'C' }
 
     public enum Logical { No = 'N', Si = 'S' }
 

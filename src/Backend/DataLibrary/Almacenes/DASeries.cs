@@ -83,6 +83,7 @@ namespace Evlatia.DataLibrary.Data
                     registro.Id = identity;
                     saved = DASeries.ObtenerSerieArticulo(registro, wrapper.Connection);
                 }
+                wrapper.Commit();
             }
             return saved;
         }

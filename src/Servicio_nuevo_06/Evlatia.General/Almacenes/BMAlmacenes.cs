@@ -252,7 +252,7 @@ namespace Evlatia.DataLibrary
                         existencias.Add(existencia);
                     if (DAKardex.AplicarExistenciaFisica(item, idEmpleado, tx.Connection, tx.Transaction))
                     {
-                        existencias.Add(DAKardex.ObtenerExistenciaFisicaPorId(item));
+                        existencias.Add(DAKardex.ObtenerExistenciaFisicaPorId(item, tx.Connection));
                         if ((existencia.Movimiento == TipoMovimiento.Entrada) && (series != null))
                         {
                             foreach (SerieArticulo temp in series)
