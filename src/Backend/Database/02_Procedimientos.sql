@@ -162,4 +162,101 @@ BEGIN
     UPDATE SeriesArticulos SET CveStatus = 'C', Usuario = P_Usuario WHERE Id = P_Id AND CveStatus <> 'C';
 END //
 
+-- Kardex disponible y fiscal, motivos de cambio de entrada (trabajos 7, 8 y 10)
+
+-- Un movimiento nuevo que se guarda aplicado mueve la existencia disponible de su sucursal y artículo.
+CREATE PROCEDURE `ExistenciasDispKardex.Guardar`(INOUT P_Id INT UNSIGNED, P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED,
+    P_CveTipo CHAR(1), P_CveMotivo CHAR(1), P_IdArticulo INT UNSIGNED, P_Cantidad INT UNSIGNED, P_IdSucursal INT UNSIGNED,
+    P_CveStatus CHAR(1), P_Usuario INT UNSIGNED)
+BEGIN
+    IF P_Id = 0 THEN
+        INSERT INTO ExistenciasDispKardex (CveOrigen, IdOrigen, CveTipo, CveMotivo, IdArticulo, Cantidad, IdSucursal, CveStatus, Usuario)
+            VALUES (P_CveOrigen, P_IdOrigen, P_CveTipo, P_CveMotivo, P_IdArticulo, P_Cantidad, P_IdSucursal, P_CveStatus, P_Usuario);
+        SET P_Id = LAST_INSERT_ID();
+        IF P_CveStatus = 'A' THEN
+            INSERT IGNORE INTO ExistenciasDisp (IdSucursal, IdArticulo, Cantidad) VALUES (P_IdSucursal, P_IdArticulo, 0);
+            UPDATE ExistenciasDisp SET Cantidad = Cantidad + IF(P_CveTipo = 'E', 1, -1) * CAST(P_Cantidad AS SIGNED)
+            WHERE IdSucursal = P_IdSucursal AND IdArticulo = P_IdArticulo;
+        END IF;
+    ELSE
+        UPDATE ExistenciasDispKardex SET CveOrigen = P_CveOrigen, IdOrigen = P_IdOrigen, CveTipo = P_CveTipo, CveMotivo = P_CveMotivo,
+            IdArticulo = P_IdArticulo, Cantidad = P_Cantidad, IdSucursal = P_IdSucursal, CveStatus = P_CveStatus, Usuario = P_Usuario
+        WHERE Id = P_Id;
+    END IF;
+END //
+
+CREATE PROCEDURE `ExistenciasDispKardex.GuardarObservaciones`(P_Id INT UNSIGNED, P_Observaciones VARCHAR(500), P_Usuario INT UNSIGNED)
+BEGIN
+    UPDATE ExistenciasDispKardex SET Observaciones = P_Observaciones, Usuario = P_Usuario WHERE Id = P_Id;
+END //
+
+CREATE PROCEDURE `ExistenciasDispKardex.ObtenerPorId`(P_Id INT UNSIGNED)
+BEGIN
+    SELECT * FROM KardexDisp WHERE Id = P_Id;
+END //
+
+CREATE PROCEDURE `ExistenciasDispKardex.Obtener`(P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED, P_CveTipo CHAR(1), P_CveMotivo CHAR(1),
+    P_IdArticulo INT UNSIGNED, P_IdSucursal INT UNSIGNED, P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT * FROM KardexDisp
+    WHERE (P_CveOrigen IS NULL OR Origen = P_CveOrigen) AND (P_IdOrigen = 0 OR IdOrigen = P_IdOrigen)
+        AND (P_CveTipo IS NULL OR Movimiento = P_CveTipo) AND (P_CveMotivo IS NULL OR Motivo = P_CveMotivo)
+        AND (P_IdArticulo = 0 OR IdArticulo = P_IdArticulo) AND (P_IdSucursal = 0 OR IdSucursal = P_IdSucursal)
+        AND (P_CveStatus IS NULL OR Status = P_CveStatus)
+    ORDER BY Id LIMIT desde, filas;
+END //
+
+-- Un movimiento nuevo que se guarda aplicado mueve la existencia fiscal de su artículo.
+CREATE PROCEDURE `ExistenciasFiscalesKardex.Guardar`(INOUT P_Id INT UNSIGNED, P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED,
+    P_CveTipo CHAR(1), P_CveMotivo CHAR(1), P_IdArticulo INT UNSIGNED, P_Cantidad INT UNSIGNED, P_CveStatus CHAR(1), P_Usuario INT UNSIGNED)
+BEGIN
+    IF P_Id = 0 THEN
+        INSERT INTO ExistenciasFiscalesKardex (CveOrigen, IdOrigen, CveTipo, CveMotivo, IdArticulo, Cantidad, CveStatus, Usuario)
+            VALUES (P_CveOrigen, P_IdOrigen, P_CveTipo, P_CveMotivo, P_IdArticulo, P_Cantidad, P_CveStatus, P_Usuario);
+        SET P_Id = LAST_INSERT_ID();
+        IF P_CveStatus = 'A' THEN
+            INSERT IGNORE INTO ExistenciasFiscales (IdArticulo, Cantidad) VALUES (P_IdArticulo, 0);
+            UPDATE ExistenciasFiscales SET Cantidad = Cantidad + IF(P_CveTipo = 'E', 1, -1) * CAST(P_Cantidad AS SIGNED)
+            WHERE IdArticulo = P_IdArticulo;
+        END IF;
+    ELSE
+        UPDATE ExistenciasFiscalesKardex SET CveOrigen = P_CveOrigen, IdOrigen = P_IdOrigen, CveTipo = P_CveTipo, CveMotivo = P_CveMotivo,
+            IdArticulo = P_IdArticulo, Cantidad = P_Cantidad, CveStatus = P_CveStatus, Usuario = P_Usuario
+        WHERE Id = P_Id;
+    END IF;
+END //
+
+CREATE PROCEDURE `ExistenciasFiscalesKardex.GuardarObservaciones`(P_Id INT UNSIGNED, P_Observaciones VARCHAR(500), P_Usuario INT UNSIGNED)
+BEGIN
+    UPDATE ExistenciasFiscalesKardex SET Observaciones = P_Observaciones, Usuario = P_Usuario WHERE Id = P_Id;
+END //
+
+CREATE PROCEDURE `ExistenciasFiscalesKardex.ObtenerPorId`(P_Id INT UNSIGNED)
+BEGIN
+    SELECT * FROM KardexFiscal WHERE Id = P_Id;
+END //
+
+CREATE PROCEDURE `ExistenciasFiscalesKardex.Obtener`(P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED, P_CveTipo CHAR(1), P_CveMotivo CHAR(1),
+    P_IdArticulo INT UNSIGNED, P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT * FROM KardexFiscal
+    WHERE (P_CveOrigen IS NULL OR Origen = P_CveOrigen) AND (P_IdOrigen = 0 OR IdOrigen = P_IdOrigen)
+        AND (P_CveTipo IS NULL OR Movimiento = P_CveTipo) AND (P_CveMotivo IS NULL OR Motivo = P_CveMotivo)
+        AND (P_IdArticulo = 0 OR IdArticulo = P_IdArticulo) AND (P_CveStatus IS NULL OR Status = P_CveStatus)
+    ORDER BY Id LIMIT desde, filas;
+END //
+
+CREATE PROCEDURE `MotivosCambioEntrada.ObtenerPorTipoStatus`(P_CveTipo CHAR(1), P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT Id, Descripcion, CveTipo AS Movimiento, CveStatus AS Status FROM MotivosCambioEntrada
+    WHERE (P_CveTipo IS NULL OR CveTipo = P_CveTipo) AND (P_CveStatus IS NULL OR CveStatus = P_CveStatus)
+    ORDER BY Id LIMIT desde, filas;
+END //
+
 DELIMITER ;
