@@ -259,4 +259,92 @@ BEGIN
     ORDER BY Id LIMIT desde, filas;
 END //
 
+-- Listas y búsquedas de existencias disponibles (trabajos 2 y 3)
+
+-- Existencias disponibles en la sucursal de los artículos del grupo (línea y troncal) del artículo dado.
+CREATE PROCEDURE `ExistenciasDisp.ObtenerPorGrupo`(P_IdSucursal INT UNSIGNED, P_IdArticulo INT UNSIGNED)
+BEGIN
+    SELECT d.IdSucursal, d.IdArticulo, d.Cantidad FROM ExistenciasDisp d
+        JOIN Articulos a ON a.Id = d.IdArticulo
+        JOIN Articulos g ON g.Id = P_IdArticulo AND g.IdLinea = a.IdLinea AND g.IdTroncal = a.IdTroncal
+    WHERE d.IdSucursal = P_IdSucursal ORDER BY d.IdArticulo;
+END //
+
+CREATE PROCEDURE `ExistenciasDisp.ObtenerPorArticulo`(P_IdArticulo INT UNSIGNED, P_Existencias BOOL)
+BEGIN
+    SELECT IdSucursal, IdArticulo, Cantidad FROM ExistenciasDisp
+    WHERE IdArticulo = P_IdArticulo AND (NOT P_Existencias OR Cantidad > 0) ORDER BY IdSucursal;
+END //
+
+-- Existencias disponibles de la sucursal sumadas por grupo (línea y troncal).
+CREATE PROCEDURE `ExistenciasDisp.ObtenerPorSucursal`(P_IdSucursal INT UNSIGNED, P_Existencias BOOL)
+BEGIN
+    SELECT d.IdSucursal, a.IdLinea, a.IdTroncal, SUM(d.Cantidad) AS Cantidad FROM ExistenciasDisp d
+        JOIN Articulos a ON a.Id = d.IdArticulo
+    WHERE d.IdSucursal = P_IdSucursal GROUP BY a.IdLinea, a.IdTroncal
+    HAVING NOT P_Existencias OR SUM(d.Cantidad) > 0 ORDER BY a.IdLinea, a.IdTroncal;
+END //
+
+-- Existencias disponibles del artículo en las otras sucursales que pueden surtir a la dada.
+CREATE PROCEDURE `ExistenciasDisp.ObtenerParaDistribucion`(P_IdSucursal INT UNSIGNED, P_IdArticulo INT UNSIGNED)
+BEGIN
+    SELECT IdSucursal, IdArticulo, Cantidad FROM ExistenciasDisp
+    WHERE IdArticulo = P_IdArticulo AND IdSucursal <> P_IdSucursal AND Cantidad > 0 ORDER BY IdSucursal;
+END //
+
+CREATE PROCEDURE `ExistenciasDisp.ObtenerParaDistribucionDesc`(P_IdSucursal INT UNSIGNED, P_IdArticulo INT UNSIGNED)
+BEGIN
+    SELECT d.IdSucursal, s.Descripcion AS Sucursal, d.IdArticulo, a.Clave, a.Descripcion, a.IdLinea, a.IdTroncal, d.Cantidad
+    FROM ExistenciasDisp d JOIN Articulos a ON a.Id = d.IdArticulo JOIN Sucursales s ON s.Id = d.IdSucursal
+    WHERE d.IdArticulo = P_IdArticulo AND d.IdSucursal <> P_IdSucursal AND d.Cantidad > 0 ORDER BY d.IdSucursal;
+END //
+
+-- Artículos cuya clave o descripción contiene el texto, con su disponible en la sucursal.
+CREATE PROCEDURE `ExistenciasDisp.BuscarPorArticulo`(P_Busqueda VARCHAR(200), P_IdSucursal INT UNSIGNED, P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    CALL `ExistenciasDisp.BuscarPorArticuloConPrecio`(P_Busqueda, P_IdSucursal, 0, P_Pagina, P_Registros);
+END //
+
+CREATE PROCEDURE `ExistenciasDisp.BuscarPorArticuloConPrecio`(P_Busqueda VARCHAR(200), P_IdSucursal INT UNSIGNED, P_IdPrecio INT UNSIGNED,
+    P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT P_IdSucursal AS IdSucursal, a.Id AS IdArticulo, a.Clave, a.Descripcion, a.IdLinea, a.IdTroncal,
+        IFNULL(d.Cantidad, 0) AS Cantidad, p.Precio
+    FROM Articulos a
+        LEFT JOIN ExistenciasDisp d ON d.IdArticulo = a.Id AND d.IdSucursal = P_IdSucursal
+        LEFT JOIN Precios p ON p.IdArticulo = a.Id AND p.IdPrecio = P_IdPrecio
+    WHERE a.Clave LIKE CONCAT('%', P_Busqueda, '%') OR a.Descripcion LIKE CONCAT('%', P_Busqueda, '%')
+    ORDER BY a.Id LIMIT desde, filas;
+END //
+
+-- Disponible para distribución en las otras sucursales, por marca, línea y extensión (0: cualquiera).
+CREATE PROCEDURE `ExistenciasDisp.BuscarPorArticuloParaDistribucion`(P_Busqueda VARCHAR(200), P_IdSucursal INT UNSIGNED, P_IdMarca INT UNSIGNED,
+    P_IdLinea INT UNSIGNED, P_IdExtension INT UNSIGNED, P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT d.IdSucursal, s.Descripcion AS Sucursal, a.Id AS IdArticulo, a.Clave, a.Descripcion, a.IdLinea, a.IdTroncal, d.Cantidad
+    FROM ExistenciasDisp d JOIN Articulos a ON a.Id = d.IdArticulo JOIN Sucursales s ON s.Id = d.IdSucursal
+    WHERE d.IdSucursal <> P_IdSucursal AND d.Cantidad > 0
+        AND (a.Clave LIKE CONCAT('%', P_Busqueda, '%') OR a.Descripcion LIKE CONCAT('%', P_Busqueda, '%'))
+        AND (P_IdMarca = 0 OR a.IdMarca = P_IdMarca) AND (P_IdLinea = 0 OR a.IdLinea = P_IdLinea) AND (P_IdExtension = 0 OR a.IdExtension = P_IdExtension)
+    ORDER BY a.Id, d.IdSucursal LIMIT desde, filas;
+END //
+
+-- Lo mismo sumado por artículo.
+CREATE PROCEDURE `ExistenciasDisp.BuscarPorArticuloParaDistribucionAgrupado`(P_Busqueda VARCHAR(200), P_IdSucursal INT UNSIGNED, P_IdMarca INT UNSIGNED,
+    P_IdLinea INT UNSIGNED, P_IdExtension INT UNSIGNED, P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT a.Id AS IdArticulo, a.Clave, a.Descripcion, a.IdLinea, a.IdTroncal, SUM(d.Cantidad) AS Cantidad
+    FROM ExistenciasDisp d JOIN Articulos a ON a.Id = d.IdArticulo
+    WHERE d.IdSucursal <> P_IdSucursal AND d.Cantidad > 0
+        AND (a.Clave LIKE CONCAT('%', P_Busqueda, '%') OR a.Descripcion LIKE CONCAT('%', P_Busqueda, '%'))
+        AND (P_IdMarca = 0 OR a.IdMarca = P_IdMarca) AND (P_IdLinea = 0 OR a.IdLinea = P_IdLinea) AND (P_IdExtension = 0 OR a.IdExtension = P_IdExtension)
+    GROUP BY a.Id ORDER BY a.Id LIMIT desde, filas;
+END //
+
 DELIMITER ;
