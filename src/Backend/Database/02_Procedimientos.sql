@@ -347,4 +347,67 @@ BEGIN
     GROUP BY a.Id ORDER BY a.Id LIMIT desde, filas;
 END //
 
+-- Compras y solicitudes de notas de crédito a proveedores (trabajo 11)
+
+CREATE PROCEDURE `Compras.ObtenerPorId`(P_Id INT UNSIGNED)
+BEGIN
+    SELECT Id, IdOrden, IdProveedor, PorcentajeImpuesto FROM Compras WHERE Id = P_Id;
+END //
+
+CREATE PROCEDURE `ComprasDetalle.ObtenerPorCompra`(P_IdCompra INT UNSIGNED)
+BEGIN
+    SELECT Id, IdCompra, IdArticulo, Cantidad, Unitario FROM ComprasDetalle WHERE IdCompra = P_IdCompra ORDER BY Id;
+END //
+
+CREATE PROCEDURE `ComprasSolicitudNC.Guardar`(INOUT P_Id INT UNSIGNED, P_IdOrigen INT UNSIGNED, P_IdOrden INT UNSIGNED, P_Fecha DATETIME,
+    P_IdProveedor INT UNSIGNED, P_Referencia INT UNSIGNED, P_Observaciones VARCHAR(500), P_PorcentajeImpuesto DECIMAL(6,4),
+    P_Impuesto DECIMAL(12,2), P_Importe DECIMAL(12,2), P_TotalArticulos INT UNSIGNED, P_CveOrigen CHAR(1), P_CveStatus CHAR(1), P_Usuario INT UNSIGNED)
+BEGIN
+    IF P_Id = 0 THEN
+        INSERT INTO ComprasSolicitudNC (IdOrigen, IdOrden, Fecha, IdProveedor, Referencia, Observaciones, PorcentajeImpuesto, Impuesto, Importe,
+            TotalArticulos, CveOrigen, CveStatus, Usuario)
+        VALUES (P_IdOrigen, P_IdOrden, P_Fecha, P_IdProveedor, P_Referencia, P_Observaciones, P_PorcentajeImpuesto, P_Impuesto, P_Importe,
+            P_TotalArticulos, P_CveOrigen, P_CveStatus, P_Usuario);
+        SET P_Id = LAST_INSERT_ID();
+    ELSE
+        UPDATE ComprasSolicitudNC SET IdOrigen = P_IdOrigen, IdOrden = P_IdOrden, Fecha = P_Fecha, IdProveedor = P_IdProveedor,
+            Referencia = P_Referencia, Observaciones = P_Observaciones, PorcentajeImpuesto = P_PorcentajeImpuesto, Impuesto = P_Impuesto,
+            Importe = P_Importe, TotalArticulos = P_TotalArticulos, CveOrigen = P_CveOrigen, CveStatus = P_CveStatus, Usuario = P_Usuario
+        WHERE Id = P_Id;
+    END IF;
+END //
+
+CREATE PROCEDURE `ComprasSolicitudNCDetalle.Guardar`(INOUT P_Id INT UNSIGNED, P_IdSolicitud INT UNSIGNED, P_IdArticulo INT UNSIGNED,
+    P_Cantidad INT UNSIGNED, P_Unitario DECIMAL(12,2), P_Impuesto DECIMAL(12,2), P_Importe DECIMAL(12,2), P_IdMotivoCambio INT UNSIGNED,
+    P_CveStatus CHAR(1), P_Usuario INT UNSIGNED)
+BEGIN
+    IF P_Id = 0 THEN
+        INSERT INTO ComprasSolicitudNCDetalle (IdSolicitud, IdArticulo, Cantidad, Unitario, Impuesto, Importe, IdMotivoCambio, CveStatus, Usuario)
+        VALUES (P_IdSolicitud, P_IdArticulo, P_Cantidad, P_Unitario, P_Impuesto, P_Importe, P_IdMotivoCambio, P_CveStatus, P_Usuario);
+        SET P_Id = LAST_INSERT_ID();
+    ELSE
+        UPDATE ComprasSolicitudNCDetalle SET IdSolicitud = P_IdSolicitud, IdArticulo = P_IdArticulo, Cantidad = P_Cantidad, Unitario = P_Unitario,
+            Impuesto = P_Impuesto, Importe = P_Importe, IdMotivoCambio = P_IdMotivoCambio, CveStatus = P_CveStatus, Usuario = P_Usuario
+        WHERE Id = P_Id;
+    END IF;
+END //
+
+-- Los movimientos físicos que tienen solicitud de nota de crédito (la de su compra, con su artículo), filtrados como en `ExistenciasFisicasKardex.Obtener`.
+CREATE PROCEDURE `ComprasSolicitudNC.Obtener`(P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED, P_CveTipo CHAR(1), P_CveMotivo CHAR(1),
+    P_IdArticulo INT UNSIGNED, P_IdSucursal INT UNSIGNED, P_IdSucursalRef INT UNSIGNED, P_FechaInicial DATETIME, P_FechaFinal DATETIME,
+    P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT * FROM KardexFisico k
+    WHERE (P_CveOrigen IS NULL OR Origen = P_CveOrigen) AND (P_IdOrigen = 0 OR IdOrigen = P_IdOrigen)
+        AND (P_CveTipo IS NULL OR Movimiento = P_CveTipo) AND (P_CveMotivo IS NULL OR Motivo = P_CveMotivo)
+        AND (P_IdArticulo = 0 OR IdArticulo = P_IdArticulo) AND (P_IdSucursal = 0 OR IdSucursal = P_IdSucursal)
+        AND (P_IdSucursalRef = 0 OR IdReferencia = P_IdSucursalRef) AND (P_CveStatus IS NULL OR Status = P_CveStatus)
+        AND DATE(Fecha) BETWEEN DATE(P_FechaInicial) AND DATE(P_FechaFinal)
+        AND EXISTS (SELECT 1 FROM ComprasSolicitudNC s JOIN ComprasSolicitudNCDetalle d ON d.IdSolicitud = s.Id
+            WHERE s.IdOrigen = k.IdOrigen AND d.IdArticulo = k.IdArticulo)
+    ORDER BY Id LIMIT desde, filas;
+END //
+
 DELIMITER ;
