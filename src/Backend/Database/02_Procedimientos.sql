@@ -410,4 +410,81 @@ BEGIN
     ORDER BY Id LIMIT desde, filas;
 END //
 
+-- Reporte de artículos especiales y peticiones especiales entre sucursales (trabajos 4 y 5)
+
+-- Reconstruye ExistenciasEspeciales: por sucursal y artículo especial, su disponible y lo que las peticiones abiertas le piden.
+CREATE PROCEDURE `EjecutarUnionTabla`()
+BEGIN
+    DELETE FROM ExistenciasEspeciales;
+    INSERT INTO ExistenciasEspeciales
+    SELECT s.Id, s.Descripcion, a.Id, a.Clave, a.Descripcion, a.IdLinea, a.Categoria, a.CveTipo, IFNULL(d.Cantidad, 0),
+        (SELECT IFNULL(SUM(p.Cantidad), 0) FROM PeticionesEspeciales p WHERE p.IdArticulo = a.Id AND p.IdSucOrigen = s.Id AND p.CveStatus <> 'B')
+    FROM Articulos a JOIN Sucursales s LEFT JOIN ExistenciasDisp d ON d.IdSucursal = s.Id AND d.IdArticulo = a.Id
+    WHERE a.CveTipo <> 'N';
+END //
+
+CREATE PROCEDURE `Reportes.AlmacenExistenciasDispPorSucursalEspeciales`(P_IdLinea INT UNSIGNED, P_CveTipo CHAR(1), P_IdUsuario INT UNSIGNED,
+    P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT * FROM ExistenciasEspeciales WHERE (P_IdLinea = 0 OR IdLinea = P_IdLinea) AND CveTipo = P_CveTipo
+    ORDER BY IdArticulo, IdSucursal LIMIT desde, filas;
+END //
+
+CREATE PROCEDURE `Categorias.Obtener`()
+BEGIN
+    SELECT DISTINCT Categoria FROM ExistenciasEspeciales ORDER BY Categoria;
+END //
+
+CREATE PROCEDURE `Reportes.AlmacenExistenciasDispPorSucursalArticuloEspeciales`(P_CveTipo CHAR(1), P_IdArticulo INT UNSIGNED, P_CveStatus CHAR(1),
+    P_IdUsuario INT UNSIGNED, P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    SELECT e.* FROM ExistenciasEspeciales e JOIN Articulos a ON a.Id = e.IdArticulo AND a.CveStatus = P_CveStatus
+    WHERE e.IdArticulo = P_IdArticulo AND e.CveTipo = P_CveTipo ORDER BY e.IdSucursal LIMIT desde, filas;
+END //
+
+-- Guarda una petición (P_Id 0 la inserta, si no actualiza esa) y la regresa; sin empleado conserva el que tenía.
+CREATE PROCEDURE `Reportes.GuardarPeticionesEspeciales`(P_Id INT UNSIGNED, P_IdArticulo INT UNSIGNED, P_IdSucDestino INT UNSIGNED,
+    P_IdSucOrigen INT UNSIGNED, P_Cantidad INT UNSIGNED, P_IdPersonal INT UNSIGNED, P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    IF P_Id = 0 THEN
+        INSERT INTO PeticionesEspeciales (IdArticulo, IdSucDestino, IdSucOrigen, Cantidad, IdPersonal, CveStatus)
+            VALUES (P_IdArticulo, P_IdSucDestino, P_IdSucOrigen, P_Cantidad, P_IdPersonal, P_CveStatus);
+        SET P_Id = LAST_INSERT_ID();
+    ELSE
+        UPDATE PeticionesEspeciales SET IdArticulo = P_IdArticulo, IdSucDestino = P_IdSucDestino, IdSucOrigen = P_IdSucOrigen,
+            Cantidad = P_Cantidad, IdPersonal = IFNULL(P_IdPersonal, IdPersonal), CveStatus = P_CveStatus
+        WHERE Id = P_Id;
+    END IF;
+    SELECT * FROM PeticionesEspeciales WHERE Id = P_Id;
+END //
+
+-- Da de baja (P_CveStatus) las peticiones del artículo entre esas sucursales y las regresa.
+CREATE PROCEDURE `Reportes.buscarDisponibleArticulosEspecialesBaja`(P_IdSucDestino INT UNSIGNED, P_IdSucOrigen INT UNSIGNED, P_IdArticulo INT UNSIGNED,
+    P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    UPDATE PeticionesEspeciales SET CveStatus = P_CveStatus
+    WHERE IdSucDestino = P_IdSucDestino AND IdSucOrigen = P_IdSucOrigen AND IdArticulo = P_IdArticulo;
+    SELECT * FROM PeticionesEspeciales
+    WHERE IdSucDestino = P_IdSucDestino AND IdSucOrigen = P_IdSucOrigen AND IdArticulo = P_IdArticulo AND CveStatus = P_CveStatus
+    ORDER BY Id LIMIT desde, filas;
+END //
+
+-- Confirma las peticiones nuevas del artículo entre esas sucursales y regresa las que existen.
+CREATE PROCEDURE `Peticiones.SelectConfirmarExistPeticionEsp`(P_IdArticulo INT UNSIGNED, P_IdSucDestino INT UNSIGNED, P_IdSucOrigen INT UNSIGNED,
+    P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
+    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
+    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
+    UPDATE PeticionesEspeciales SET CveStatus = 'C'
+    WHERE IdArticulo = P_IdArticulo AND IdSucDestino = P_IdSucDestino AND IdSucOrigen = P_IdSucOrigen AND CveStatus = 'N';
+    SELECT * FROM PeticionesEspeciales WHERE IdArticulo = P_IdArticulo AND IdSucDestino = P_IdSucDestino AND IdSucOrigen = P_IdSucOrigen
+    ORDER BY Id LIMIT desde, filas;
+END //
+
 DELIMITER ;
