@@ -34,6 +34,7 @@ namespace Evlatia.DataLibrary.Tests
         public void GeneraUnaSolicitudPorCompraConSusDetallesYCancelaLasEntradas()
         {
             uint[] ids = { Entrada(71, 701, 2), Entrada(72, 703, 3), Entrada(71, 702, 4) };
+            Entrada(72, 704, 1);
 
             ExistenciasFisicas procesadas = BMAlmacenes.GenerarSolicitudNC(ids);
 

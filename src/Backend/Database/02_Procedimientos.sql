@@ -69,14 +69,25 @@ CREATE PROCEDURE `ExistenciasFisicasKardex.Obtener`(P_CveOrigen CHAR(1), P_IdOri
     P_IdArticulo INT UNSIGNED, P_IdSucursal INT UNSIGNED, P_IdSucursalRef INT UNSIGNED, P_FechaInicial DATETIME, P_FechaFinal DATETIME,
     P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
 BEGIN
+    CALL `KardexFisico.Buscar`(P_CveOrigen, P_IdOrigen, P_CveTipo, P_CveMotivo, P_IdArticulo, P_IdSucursal, P_IdSucursalRef,
+        P_FechaInicial, P_FechaFinal, P_CveStatus, FALSE, P_Pagina, P_Registros);
+END //
+
+-- Movimientos físicos por filtro y fechas; con P_SoloSolicitudesNC solo los que tienen solicitud de nota de crédito.
+CREATE PROCEDURE `KardexFisico.Buscar`(P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED, P_CveTipo CHAR(1), P_CveMotivo CHAR(1),
+    P_IdArticulo INT UNSIGNED, P_IdSucursal INT UNSIGNED, P_IdSucursalRef INT UNSIGNED, P_FechaInicial DATETIME, P_FechaFinal DATETIME,
+    P_CveStatus CHAR(1), P_SoloSolicitudesNC BOOL, P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
+BEGIN
     DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
     DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
-    SELECT * FROM KardexFisico
+    SELECT * FROM KardexFisico k
     WHERE (P_CveOrigen IS NULL OR Origen = P_CveOrigen) AND (P_IdOrigen = 0 OR IdOrigen = P_IdOrigen)
         AND (P_CveTipo IS NULL OR Movimiento = P_CveTipo) AND (P_CveMotivo IS NULL OR Motivo = P_CveMotivo)
         AND (P_IdArticulo = 0 OR IdArticulo = P_IdArticulo) AND (P_IdSucursal = 0 OR IdSucursal = P_IdSucursal)
         AND (P_IdSucursalRef = 0 OR IdReferencia = P_IdSucursalRef) AND (P_CveStatus IS NULL OR Status = P_CveStatus)
         AND DATE(Fecha) BETWEEN DATE(P_FechaInicial) AND DATE(P_FechaFinal)
+        AND (NOT P_SoloSolicitudesNC OR EXISTS (SELECT 1 FROM ComprasSolicitudNC s JOIN ComprasSolicitudNCDetalle d ON d.IdSolicitud = s.Id
+            WHERE s.IdOrigen = k.IdOrigen AND d.IdArticulo = k.IdArticulo))
     ORDER BY Id LIMIT desde, filas;
 END //
 
@@ -392,22 +403,13 @@ BEGIN
     END IF;
 END //
 
--- Los movimientos físicos que tienen solicitud de nota de crédito (la de su compra, con su artículo), filtrados como en `ExistenciasFisicasKardex.Obtener`.
+-- Los movimientos físicos que tienen solicitud de nota de crédito (la de su compra, con su artículo).
 CREATE PROCEDURE `ComprasSolicitudNC.Obtener`(P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED, P_CveTipo CHAR(1), P_CveMotivo CHAR(1),
     P_IdArticulo INT UNSIGNED, P_IdSucursal INT UNSIGNED, P_IdSucursalRef INT UNSIGNED, P_FechaInicial DATETIME, P_FechaFinal DATETIME,
     P_CveStatus CHAR(1), P_Pagina INT UNSIGNED, P_Registros INT UNSIGNED)
 BEGIN
-    DECLARE desde BIGINT UNSIGNED DEFAULT P_Pagina * P_Registros;
-    DECLARE filas BIGINT UNSIGNED DEFAULT IF(P_Registros = 0, ~0, P_Registros);
-    SELECT * FROM KardexFisico k
-    WHERE (P_CveOrigen IS NULL OR Origen = P_CveOrigen) AND (P_IdOrigen = 0 OR IdOrigen = P_IdOrigen)
-        AND (P_CveTipo IS NULL OR Movimiento = P_CveTipo) AND (P_CveMotivo IS NULL OR Motivo = P_CveMotivo)
-        AND (P_IdArticulo = 0 OR IdArticulo = P_IdArticulo) AND (P_IdSucursal = 0 OR IdSucursal = P_IdSucursal)
-        AND (P_IdSucursalRef = 0 OR IdReferencia = P_IdSucursalRef) AND (P_CveStatus IS NULL OR Status = P_CveStatus)
-        AND DATE(Fecha) BETWEEN DATE(P_FechaInicial) AND DATE(P_FechaFinal)
-        AND EXISTS (SELECT 1 FROM ComprasSolicitudNC s JOIN ComprasSolicitudNCDetalle d ON d.IdSolicitud = s.Id
-            WHERE s.IdOrigen = k.IdOrigen AND d.IdArticulo = k.IdArticulo)
-    ORDER BY Id LIMIT desde, filas;
+    CALL `KardexFisico.Buscar`(P_CveOrigen, P_IdOrigen, P_CveTipo, P_CveMotivo, P_IdArticulo, P_IdSucursal, P_IdSucursalRef,
+        P_FechaInicial, P_FechaFinal, P_CveStatus, TRUE, P_Pagina, P_Registros);
 END //
 
 -- Reporte de artículos especiales y peticiones especiales entre sucursales (trabajos 4 y 5)
