@@ -15,7 +15,7 @@ namespace Telnotra.Data
             return command.Preparar(wrapper).ExecuteReader();
         }
 
-        // Runs the command; an OUT parameter that comes back NULL reads as null.
+        // Runs the command; a parameter that comes back NULL reads as null.
         public static int ExecuteNonQuery(ConnectionWrapper wrapper, Command command)
         {
             int filas = command.Preparar(wrapper).ExecuteNonQuery();
