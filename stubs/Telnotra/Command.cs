@@ -55,7 +55,7 @@ namespace Telnotra.Data.Commands
         {
             SqlHelper.ExecuteNonQuery(wrapper, this);
             object valor = Parameters[name].Value;
-            return valor == null ? 0 : Convert.ToUInt32(valor);
+            return valor is DBNull ? 0 : Convert.ToUInt32(valor);
         }
 
         public uint GetUInt(string connectionString, string name, DbConnection connection)

@@ -1,5 +1,4 @@
 // Stand-in for the Telnotra framework (not the maker's code): runs a command on a wrapper's connection through MySqlConnector.
-using System;
 using System.Data;
 using System.Data.Common;
 using MySqlConnector;
@@ -15,14 +14,10 @@ namespace Telnotra.Data
             return command.Preparar(wrapper).ExecuteReader();
         }
 
-        // Runs the command; a parameter that comes back NULL reads as null.
+        // Runs the command; an output parameter that comes back NULL reads as DBNull.Value.
         public static int ExecuteNonQuery(ConnectionWrapper wrapper, Command command)
         {
-            int filas = command.Preparar(wrapper).ExecuteNonQuery();
-            foreach (MySqlParameter parametro in command.Parameters)
-                if (parametro.Value is DBNull)
-                    parametro.Value = null;
-            return filas;
+            return command.Preparar(wrapper).ExecuteNonQuery();
         }
 
         public static DataSet ExecuteDataset(ConnectionWrapper wrapper, Command command)

@@ -40,7 +40,7 @@ namespace Evlatia.DataLibrary.Data
                 SqlHelper.ExecuteNonQuery(connWrapper, comando);
             }
 
-            if (comando.Parameters["O_Cantidad"].Value != null)
+            if (comando.Parameters["O_Cantidad"].Value != null && comando.Parameters["O_Cantidad"].Value != DBNull.Value)
             {
                 existencia.Cantidad = Convert.ToUInt32(comando.Parameters["O_Cantidad"].Value);
                 return true;
@@ -76,7 +76,7 @@ namespace Evlatia.DataLibrary.Data
                 SqlHelper.ExecuteNonQuery(connWrapper, comando);
             }
 
-            if (comando.Parameters["O_Cantidad"].Value != null)
+            if (comando.Parameters["O_Cantidad"].Value != null && comando.Parameters["O_Cantidad"].Value != DBNull.Value)
             {
                 existencia.Cantidad = Convert.ToUInt32(comando.Parameters["O_Cantidad"].Value);
                 return true;
@@ -399,7 +399,7 @@ namespace Evlatia.DataLibrary.Data
                 SqlHelper.ExecuteNonQuery(connWrapper, comando);
             }
 
-            if (comando.Parameters["O_Cantidad"].Value != null)
+            if (comando.Parameters["O_Cantidad"].Value != null && comando.Parameters["O_Cantidad"].Value != DBNull.Value)
             {
                 existencia.Cantidad = Convert.ToUInt32(comando.Parameters["O_Cantidad"].Value);
 
