@@ -33,18 +33,19 @@ namespace Evlatia.DataLibrary.Tests
         [Fact]
         public void GeneraUnaSolicitudPorCompraConSusDetallesYCancelaLasEntradas()
         {
-            uint[] ids = { Entrada(71, 701, 2), Entrada(72, 703, 3), Entrada(71, 702, 4) };
+            uint dividida = Entrada(71, 702, 4);
+            uint[] ids = { Entrada(71, 701, 2), Entrada(72, 703, 3), dividida, BMAlmacenes.DividirExistenciaFisica(dividida, 1).Id };
             Entrada(72, 704, 1);
 
             ExistenciasFisicas procesadas = BMAlmacenes.GenerarSolicitudNC(ids);
 
-            Assert.Equal(3, procesadas.Count);
+            Assert.Equal(4, procesadas.Count);
             Assert.All(ids, id => Assert.Equal(StatusMovimientoFisico.Cancelado, BMAlmacenes.ObtenerExistenciaFisicaPorId(id).Status));
             Assert.All(ids, id => Assert.Equal(Logical.Si, BMAlmacenes.ObtenerExistenciaFisicaPorId(id).AplicarProveedor));
             Assert.Equal("400.00 64.00 464.00 6 9001 501", BaseDatos.Escalar("SELECT CONCAT_WS(' ', Importe - Impuesto, Impuesto, Importe, TotalArticulos, IdOrden, IdProveedor) FROM ComprasSolicitudNC WHERE IdOrigen = 71"));
             Assert.Equal("30.00 2.40 32.40 3", BaseDatos.Escalar("SELECT CONCAT_WS(' ', Importe - Impuesto, Impuesto, Importe, TotalArticulos) FROM ComprasSolicitudNC WHERE IdOrigen = 72"));
-            Assert.Equal("701:2:200.00:32.00:232.00:1,702:4:200.00:32.00:232.00:1", BaseDatos.Escalar(
-                "SELECT GROUP_CONCAT(CONCAT_WS(':', d.IdArticulo, d.Cantidad, d.Importe - d.Impuesto, d.Impuesto, d.Importe, d.IdMotivoCambio) ORDER BY d.IdArticulo)"
+            Assert.Equal("701:2:200.00:32.00:232.00:1,702:1:50.00:8.00:58.00:1,702:3:150.00:24.00:174.00:1", BaseDatos.Escalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(':', d.IdArticulo, d.Cantidad, d.Importe - d.Impuesto, d.Impuesto, d.Importe, d.IdMotivoCambio) ORDER BY d.IdArticulo, d.Cantidad)"
                 + " FROM ComprasSolicitudNCDetalle d JOIN ComprasSolicitudNC s ON s.Id = d.IdSolicitud WHERE s.IdOrigen = 71"));
 
             ExistenciasFisicas listadas = BMAlmacenes.ObtenerSolicitudesNotasCredito(new ExistenciaFisica { IdSucursal = 70 }, DateTime.Today, DateTime.Today);

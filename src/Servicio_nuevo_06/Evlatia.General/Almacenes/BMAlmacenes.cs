@@ -434,7 +434,7 @@ namespace Evlatia.DataLibrary
                     foreach (DetalleCompra itemdetalle in compra.Detalles)
                     {
                         if (grpitem.Exists(l => l.IdArticulo == itemdetalle.IdArticulo))
-                            importes.Add(itemdetalle.Unitario * grpitem.Find(g => g.IdArticulo == itemdetalle.IdArticulo).Cantidad);
+                            importes.Add(itemdetalle.Unitario * grpitem.Where(g => g.IdArticulo == itemdetalle.IdArticulo).Sum(g => (long)g.Cantidad));
                     }
                     decimal subtotal = importes.Sum();
                     decimal impuesto = subtotal * porcentajeimpuesto;
