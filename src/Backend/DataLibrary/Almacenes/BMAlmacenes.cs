@@ -101,17 +101,17 @@ namespace Evlatia.DataLibrary
         }
 
         //obtiene el disponible de los articulos especiales
-        public static DataSet buscarDisponibleArticulosEspeciales(uint linea, string general, int pagina = 0, int registros = 0)
+        public static DataSet buscarDisponibleArticulosEspeciales(uint linea, string tipo, int pagina = 0, int registros = 0)
         {
             uint idEmpleado = BMPersonal.ObtenerIdEmpleadoEnSesion();
-            DataSet nose = DAExistencias.buscarDisponibleArticulosEspeciales(linea, general, idEmpleado, pagina, registros);
+            DataSet disponibles = DAExistencias.buscarDisponibleArticulosEspeciales(linea, tipo, idEmpleado, pagina, registros);
 
-            foreach (DataRow row in nose.Tables[0].Rows)
+            foreach (DataRow row in disponibles.Tables[0].Rows)
             {
             }
 
             DAExistencias.EjecutarUnionTabla();
-            return DAExistencias.buscarDisponibleArticulosEspeciales(linea, general, idEmpleado, pagina, registros);
+            return DAExistencias.buscarDisponibleArticulosEspeciales(linea, tipo, idEmpleado, pagina, registros);
         }
 
         public static DataSet EjecutarUnionTabla()
@@ -125,10 +125,10 @@ namespace Evlatia.DataLibrary
         }
 
         //obtiene el disponible de los articulos especiales por ID
-        public static DataSet obtenerArticulosEspecialesPorId(uint linea, string general, uint tenerIdArtEspecial, int pagina = 0, int registros = 0)
+        public static DataSet obtenerArticulosEspecialesPorId(uint linea, string tipo, uint idArticuloEspecial, int pagina = 0, int registros = 0)
         {
             uint idEmpleado = BMPersonal.ObtenerIdEmpleadoEnSesion();
-            return DAExistencias.obtenerArticulosEspecialesPorId(linea, general, tenerIdArtEspecial, idEmpleado, pagina, registros);
+            return DAExistencias.obtenerArticulosEspecialesPorId(linea, tipo, idArticuloEspecial, idEmpleado, pagina, registros);
         }
         //Guarda peticiones especiales
         public static DataSet GuardarPeticionesEspeciales(uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, int pagina = 0, int registros = 0)
@@ -137,61 +137,61 @@ namespace Evlatia.DataLibrary
             return DAExistencias.GuardarPeticionesEspeciales(idarticulo, idsucursaldestino, idsucursalOrigen, cantidad, idEmpleado, pagina, registros);
         }
         //obtiene el disponible de los articulos especiales dame por dame
-        public static DataSet buscarDisponibleArticulosEspecialesBaja(string sendstringarrayIdDestino, string sendstringarrayIdOrigen, uint articulo, int pagina = 0, int registros = 0)
+        public static DataSet buscarDisponibleArticulosEspecialesBaja(string idsSucursalesDestino, string idsSucursalesOrigen, uint articulo, int pagina = 0, int registros = 0)
         {
-            DataSet bdda = DAExistencias.buscarDisponibleArticulosEspecialesBaja(0, 0, 0, pagina, registros);
-            List<uint> arrayidorigen = sendstringarrayIdOrigen.Split(',').Select(s => uint.Parse(s)).ToList();
-            List<uint> arrayiddestino = sendstringarrayIdDestino.Split(',').Select(s => uint.Parse(s)).ToList();
+            DataSet peticiones = DAExistencias.buscarDisponibleArticulosEspecialesBaja(0, 0, 0, pagina, registros);
+            List<uint> idsOrigen = idsSucursalesOrigen.Split(',').Select(s => uint.Parse(s)).ToList();
+            List<uint> idsDestino = idsSucursalesDestino.Split(',').Select(s => uint.Parse(s)).ToList();
 
 
-            int vaz = 0;
-            foreach (uint item in arrayidorigen)
+            int reiniciado = 0;
+            foreach (uint item in idsOrigen)
             {
-                if (vaz == 0)
+                if (reiniciado == 0)
                 {
-                    bdda = null;
-                    vaz = 1;
+                    peticiones = null;
+                    reiniciado = 1;
                 }
-                foreach (uint item2 in arrayiddestino)
+                foreach (uint item2 in idsDestino)
                 {
-                    bdda = DAExistencias.buscarDisponibleArticulosEspecialesBaja(item2, item, articulo, pagina, registros);
+                    peticiones = DAExistencias.buscarDisponibleArticulosEspecialesBaja(item2, item, articulo, pagina, registros);
                 }
             }
 
-            return bdda;
+            return peticiones;
         }
         //Guarda peticiones especiales dame por dame
-        public static DataSet GuardarPeticionesEspecialesdos(uint tenemosid, uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, int pagina = 0, int registros = 0)
+        public static DataSet GuardarPeticionesEspecialesdos(uint id, uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, int pagina = 0, int registros = 0)
         {
             uint idEmpleado = BMPersonal.ObtenerIdEmpleadoEnSesion();
-            return DAExistencias.GuardarPeticionesEspeciales(tenemosid, idarticulo, idsucursaldestino, idsucursalOrigen, cantidad, idEmpleado, pagina, registros);
+            return DAExistencias.GuardarPeticionesEspeciales(id, idarticulo, idsucursaldestino, idsucursalOrigen, cantidad, idEmpleado, pagina, registros);
         }
         //Guarda peticiones especiales en bloque de datos
-        public static DataSet GuardarPeticionesEspeciales15(uint idarticulo, string sendfinta, uint idsucursalOrigen,  int pagina = 0, int registros = 0)
+        public static DataSet GuardarPeticionesEspeciales15(uint idarticulo, string idsSucursalesDestino, uint idsucursalOrigen,  int pagina = 0, int registros = 0)
         {
-            DataSet bdda = DAExistencias.GuardarPeticionesEspeciales15(0, 0, 0, pagina, registros);
+            DataSet peticiones = DAExistencias.ConfirmarPeticionesEspeciales(0, 0, 0, pagina, registros);
 
-            List<uint> arrayiddestino = sendfinta.Split(',').Select(s => uint.Parse(s)).ToList();
+            List<uint> idsDestino = idsSucursalesDestino.Split(',').Select(s => uint.Parse(s)).ToList();
           
-            int bz = 0;
+            int reiniciado = 0;
 
-            foreach (uint item2 in arrayiddestino)
+            foreach (uint item2 in idsDestino)
             {
-                if (bz == 0)
+                if (reiniciado == 0)
                 {
-                    bdda = null;
-                    bz = 1;
+                    peticiones = null;
+                    reiniciado = 1;
                 }
-                bdda = DAExistencias.GuardarPeticionesEspeciales15(idarticulo, item2, idsucursalOrigen, pagina, registros);
+                peticiones = DAExistencias.ConfirmarPeticionesEspeciales(idarticulo, item2, idsucursalOrigen, pagina, registros);
             }
 
-            return bdda;
+            return peticiones;
         }
 
         //Guarda peticiones especiales dame por dame
-        public static DataSet GuardarPeticionesEspeciales2(uint idd,uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, int pagina = 0, int registros = 0)
+        public static DataSet GuardarPeticionesEspeciales2(uint id,uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, int pagina = 0, int registros = 0)
         {
-            return DAExistencias.GuardarPeticionesEspeciales2(idd,idarticulo, idsucursaldestino, idsucursalOrigen, cantidad, pagina, registros);
+            return DAExistencias.GuardarPeticionesEspecialesSinPersonal(id,idarticulo, idsucursaldestino, idsucursalOrigen, cantidad, pagina, registros);
         }
         #endregion
 

@@ -222,12 +222,12 @@ namespace Evlatia.DataLibrary.Data
             }
         }
 
-        public static DataSet buscarDisponibleArticulosEspeciales(uint linea, string general, uint idpersonal, int pagina = 0, int registros = 0, DbConnection conexion = null)
+        public static DataSet buscarDisponibleArticulosEspeciales(uint linea, string tipo, uint idpersonal, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
             var comando = CommandsHelper.GetCommand("Reportes.AlmacenExistenciasDispPorSucursalEspeciales");
 
             comando["P_IdLinea"] = linea;
-            comando["P_CveTipo"] = general;
+            comando["P_CveTipo"] = tipo;
             comando["P_IdUsuario"] = idpersonal;
             comando["P_Pagina"] = pagina;
             comando["P_Registros"] = registros;
@@ -258,14 +258,14 @@ namespace Evlatia.DataLibrary.Data
             }
         }
 
-        public static DataSet obtenerArticulosEspecialesPorId(uint linea, string general, uint tenerIdArtEspecial, uint idpersonal, int pagina = 0, int registros = 0, DbConnection conexion = null)
+        public static DataSet obtenerArticulosEspecialesPorId(uint linea, string tipo, uint idArticuloEspecial, uint idpersonal, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
 
             var estatus = "A";
             var comando = CommandsHelper.GetCommand("Reportes.AlmacenExistenciasDispPorSucursalArticuloEspeciales");
 
-            comando["P_CveTipo"] = general;
-            comando["P_IdArticulo"] = tenerIdArtEspecial;
+            comando["P_CveTipo"] = tipo;
+            comando["P_IdArticulo"] = idArticuloEspecial;
             comando["P_CveStatus"] = estatus;
             comando["P_IdUsuario"] = idpersonal;
             comando["P_Pagina"] = pagina;
@@ -298,13 +298,13 @@ namespace Evlatia.DataLibrary.Data
             }
         }
 
-        public static DataSet buscarDisponibleArticulosEspecialesBaja(uint sendstringarrayIdDestino, uint sendstringarrayIdOrigen, uint articulo, int pagina = 0, int registros = 0, DbConnection conexion = null)
+        public static DataSet buscarDisponibleArticulosEspecialesBaja(uint idSucursalDestino, uint idSucursalOrigen, uint articulo, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
             var estatus = "B";
             var comando = CommandsHelper.GetCommand("Reportes.buscarDisponibleArticulosEspecialesBaja");
 
-            comando["P_IdSucDestino"] = sendstringarrayIdDestino;
-            comando["P_IdSucOrigen"] = sendstringarrayIdOrigen;
+            comando["P_IdSucDestino"] = idSucursalDestino;
+            comando["P_IdSucOrigen"] = idSucursalOrigen;
             comando["P_IdArticulo"] = articulo;
             comando["P_CveStatus"] = estatus;
             comando["P_Pagina"] = pagina;
@@ -316,12 +316,12 @@ namespace Evlatia.DataLibrary.Data
             }
         }
 
-        public static DataSet GuardarPeticionesEspeciales(uint tenemosid, uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, uint personal, int pagina = 0, int registros = 0, DbConnection conexion = null)
+        public static DataSet GuardarPeticionesEspeciales(uint id, uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, uint personal, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
             var estatus = "N";
             var comando = CommandsHelper.GetCommand("Reportes.GuardarPeticionesEspeciales");
 
-            comando["P_Id"] = tenemosid;
+            comando["P_Id"] = id;
             comando["P_IdArticulo"] = idarticulo;
             comando["P_IdSucDestino"] = idsucursaldestino;
             comando["P_IdSucOrigen"] = idsucursalOrigen;
@@ -337,7 +337,7 @@ namespace Evlatia.DataLibrary.Data
             }
         }
 
-        public static DataSet GuardarPeticionesEspeciales15(uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, int pagina = 0, int registros = 0, DbConnection conexion = null)
+        public static DataSet ConfirmarPeticionesEspeciales(uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
 
             var comando = CommandsHelper.GetCommand("Peticiones.SelectConfirmarExistPeticionEsp");
@@ -354,14 +354,14 @@ namespace Evlatia.DataLibrary.Data
             }
         }
 
-        public static DataSet GuardarPeticionesEspeciales2(uint idd, uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, int pagina = 0, int registros = 0, DbConnection conexion = null)
+        public static DataSet GuardarPeticionesEspecialesSinPersonal(uint id, uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
 
 
             var estatus = "N";
             var comando = CommandsHelper.GetCommand("Reportes.GuardarPeticionesEspeciales");
 
-            comando["P_Id"] = idd;
+            comando["P_Id"] = id;
             comando["P_IdArticulo"] = idarticulo;
             comando["P_IdSucDestino"] = idsucursaldestino;
             comando["P_IdSucOrigen"] = idsucursalOrigen;
