@@ -261,12 +261,11 @@ namespace Evlatia.DataLibrary.Data
         public static DataSet obtenerArticulosEspecialesPorId(uint linea, string tipo, uint idArticuloEspecial, uint idpersonal, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
 
-            var estatus = "A";
             var comando = CommandsHelper.GetCommand("Reportes.AlmacenExistenciasDispPorSucursalArticuloEspeciales");
 
             comando["P_CveTipo"] = tipo;
             comando["P_IdArticulo"] = idArticuloEspecial;
-            comando["P_CveStatus"] = estatus;
+            comando["P_CveStatus"] = "A";
             comando["P_IdUsuario"] = idpersonal;
             comando["P_Pagina"] = pagina;
             comando["P_Registros"] = registros;
@@ -279,7 +278,6 @@ namespace Evlatia.DataLibrary.Data
 
         public static DataSet GuardarPeticionesEspeciales(uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, uint personal, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
-            var estatus = "N";
             var comando = CommandsHelper.GetCommand("Reportes.GuardarPeticionesEspeciales");
 
             comando["P_Id"] = 0;
@@ -288,7 +286,7 @@ namespace Evlatia.DataLibrary.Data
             comando["P_IdSucOrigen"] = idsucursalOrigen;
             comando["P_Cantidad"] = cantidad;
             comando["P_IdPersonal"] = personal;
-            comando["P_CveStatus"] = estatus;
+            comando["P_CveStatus"] = "N";
             comando["P_Pagina"] = pagina;
             comando["P_Registros"] = registros;
 
@@ -300,13 +298,12 @@ namespace Evlatia.DataLibrary.Data
 
         public static DataSet buscarDisponibleArticulosEspecialesBaja(uint idSucursalDestino, uint idSucursalOrigen, uint articulo, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
-            var estatus = "B";
             var comando = CommandsHelper.GetCommand("Reportes.buscarDisponibleArticulosEspecialesBaja");
 
             comando["P_IdSucDestino"] = idSucursalDestino;
             comando["P_IdSucOrigen"] = idSucursalOrigen;
             comando["P_IdArticulo"] = articulo;
-            comando["P_CveStatus"] = estatus;
+            comando["P_CveStatus"] = "B";
             comando["P_Pagina"] = pagina;
             comando["P_Registros"] = registros;
 
@@ -318,7 +315,6 @@ namespace Evlatia.DataLibrary.Data
 
         public static DataSet GuardarPeticionesEspeciales(uint id, uint idarticulo, uint idsucursaldestino, uint idsucursalOrigen, uint cantidad, uint personal, int pagina = 0, int registros = 0, DbConnection conexion = null)
         {
-            var estatus = "N";
             var comando = CommandsHelper.GetCommand("Reportes.GuardarPeticionesEspeciales");
 
             comando["P_Id"] = id;
@@ -327,7 +323,7 @@ namespace Evlatia.DataLibrary.Data
             comando["P_IdSucOrigen"] = idsucursalOrigen;
             comando["P_Cantidad"] = cantidad;
             comando["P_IdPersonal"] = personal;
-            comando["P_CveStatus"] = estatus;
+            comando["P_CveStatus"] = "N";
             comando["P_Pagina"] = pagina;
             comando["P_Registros"] = registros;
 
@@ -358,7 +354,6 @@ namespace Evlatia.DataLibrary.Data
         {
 
 
-            var estatus = "N";
             var comando = CommandsHelper.GetCommand("Reportes.GuardarPeticionesEspeciales");
 
             comando["P_Id"] = id;
@@ -366,7 +361,7 @@ namespace Evlatia.DataLibrary.Data
             comando["P_IdSucDestino"] = idsucursaldestino;
             comando["P_IdSucOrigen"] = idsucursalOrigen;
             comando["P_Cantidad"] = cantidad;
-            comando["P_CveStatus"] = estatus;
+            comando["P_CveStatus"] = "N";
             comando["P_Pagina"] = pagina;
             comando["P_Registros"] = registros;
 
