@@ -388,7 +388,7 @@ namespace Evlatia.DataLibrary
 
         #endregion
 
-        #region Pruebas
+        #region Solicitudes de notas de crédito
 
         //Obtiene una lista de los motivos admitidos para un tipo de movimiento de entrada y status
         public static MotivosCambioEntrada ObtenerPorTipoStatus(TipoMovimiento movimiento, Status status)
@@ -471,7 +471,7 @@ namespace Evlatia.DataLibrary
                             Unitario = itemdetalle.Unitario,
                             Impuesto = (itemdetalle.Unitario * item.Cantidad) * solicitud.PorcentajeImpuesto,
                             Importe = (itemdetalle.Unitario * item.Cantidad) + ((itemdetalle.Unitario * item.Cantidad) * solicitud.PorcentajeImpuesto),
-                            IdMotivoCambio = (uint)(item.IdMotivoCambioEntrada > 0 ? item.IdMotivoCambioEntrada : 1),
+                            IdMotivoCambio = item.IdMotivoCambioEntrada > 0 ? item.IdMotivoCambioEntrada : 1,
                             Status = Entities.Status.Activo,
                             ModificadoPor = idEmpleado
                         };
