@@ -13,7 +13,7 @@ BEGIN
     SET O_Permitido = EXISTS (SELECT 1 FROM PersonalPermisos WHERE IdPersonal = P_IdPersonal AND Permiso = P_Permiso);
 END //
 
--- Existencias (trabajo 1)
+-- Existencias
 
 CREATE PROCEDURE `ExistenciasFisicas.Obtener`(P_IdSucursal INT UNSIGNED, P_IdArticulo INT UNSIGNED, OUT O_Cantidad INT UNSIGNED)
 BEGIN
@@ -30,7 +30,7 @@ BEGIN
     SELECT Cantidad INTO O_Cantidad FROM ExistenciasFiscales WHERE IdArticulo = P_IdArticulo;
 END //
 
--- Kardex físico y series de artículos (trabajos 6 y 9)
+-- Kardex físico y series de artículos
 
 -- Suma a la existencia física de una sucursal la cantidad dada (negativa en una salida).
 CREATE PROCEDURE `ExistenciasFisicas.Mover`(P_IdSucursal INT UNSIGNED, P_IdArticulo INT UNSIGNED, P_Cantidad INT)
@@ -173,7 +173,7 @@ BEGIN
     UPDATE SeriesArticulos SET CveStatus = 'C', Usuario = P_Usuario WHERE Id = P_Id AND CveStatus <> 'C';
 END //
 
--- Kardex disponible y fiscal, motivos de cambio de entrada (trabajos 7, 8 y 10)
+-- Kardex disponible y fiscal, motivos de cambio de entrada
 
 -- Un movimiento nuevo que se guarda aplicado mueve la existencia disponible de su sucursal y artículo.
 CREATE PROCEDURE `ExistenciasDispKardex.Guardar`(INOUT P_Id INT UNSIGNED, P_CveOrigen CHAR(1), P_IdOrigen INT UNSIGNED,
@@ -270,7 +270,7 @@ BEGIN
     ORDER BY Id LIMIT desde, filas;
 END //
 
--- Listas y búsquedas de existencias disponibles (trabajos 2 y 3)
+-- Listas y búsquedas de existencias disponibles
 
 -- Existencias disponibles en la sucursal de los artículos del grupo (línea y troncal) del artículo dado.
 CREATE PROCEDURE `ExistenciasDisp.ObtenerPorGrupo`(P_IdSucursal INT UNSIGNED, P_IdArticulo INT UNSIGNED)
@@ -358,7 +358,7 @@ BEGIN
     GROUP BY a.Id ORDER BY a.Id LIMIT desde, filas;
 END //
 
--- Compras y solicitudes de notas de crédito a proveedores (trabajo 11)
+-- Compras y solicitudes de notas de crédito a proveedores
 
 CREATE PROCEDURE `Compras.ObtenerPorId`(P_Id INT UNSIGNED)
 BEGIN
@@ -412,7 +412,7 @@ BEGIN
         P_FechaInicial, P_FechaFinal, P_CveStatus, TRUE, P_Pagina, P_Registros);
 END //
 
--- Reporte de artículos especiales y peticiones especiales entre sucursales (trabajos 4 y 5)
+-- Reporte de artículos especiales y peticiones especiales entre sucursales
 
 -- Reconstruye ExistenciasEspeciales: por sucursal y artículo especial, su disponible y lo que las peticiones abiertas le piden.
 CREATE PROCEDURE `EjecutarUnionTabla`()
